@@ -12,7 +12,6 @@ using LormeDor.Front.Plugins.MelvaRa.Helpers;
 using LormeDor.Front.Plugins.MelvaRa.Model;
 using LormeDor.Front.Plugins.MelvaRa.View;
 using LormeDor.MelvaRa.ApiClient.Common;
-using Resto.Front.Api.UI;
 using Resto.Front.Api.V4;
 
 namespace LormeDor.Front.Plugins.MelvaRa.ViewModel
