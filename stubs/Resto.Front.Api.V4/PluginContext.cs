@@ -15,9 +15,9 @@ namespace Resto.Front.Api.V4
 
     public static class PluginContext
     {
-        public static ILog Log { get; set; } = new ConsoleLog();
-        public static IOperationService Operations { get; set; } = new ConsoleOperationService();
-        public static IIntegrationService Integration { get; set; } = new IntegrationService();
+        public static ILog Log { get; } = new ConsoleLog();
+        public static IOperationService Operations { get; } = new ConsoleOperationService();
+        public static IIntegrationService Integration { get; } = new IntegrationService();
     }
 
     public interface ILog
