@@ -1,8 +1,11 @@
 using System;
+using System.Configuration;
 using System.IO;
 using LormeDor.Front.Plugins.MelvaRa;
 using LormeDor.Front.Plugins.MelvaRa.Core;
 using LormeDor.Front.Plugins.MelvaRa.Core.Entities;
+using LormeDor.Front.Plugins.MelvaRa.Properties;
+using LormeDor.MelvaRa.ApiClient;
 using MelvaRaServer;
 using Xunit;
 
@@ -20,13 +23,15 @@ namespace LormeDor.MelvaRa.Tests
 
         public ServerFixture()
         {
+            LoadApplicationSettings(typeof(CheckListHttpClient).Assembly.GetType("LormeDor.MelvaRa.ApiClient.Properties.Settings"));
+            LoadApplicationSettings(typeof(Settings));
             var dataDirectory = Path.Combine(Path.GetTempPath(), "melvaRa-tests-" + Guid.NewGuid());
             Directory.CreateDirectory(dataDirectory);
             AppDomain.CurrentDomain.SetData("DataDirectory", dataDirectory);
 
             Server = new CheckListServer(ServerData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json")));
             Server.Start(Url);
-            Service = CheckListService.GetInstance(new CredentialEntity { Login = Login, Password = Secret }, Url, new LocalDbContext());
+            Service = CheckListService.GetInstance(new CredentialEntity { Login = Login, Password = Secret }, Settings.Default.ApiUrl, new LocalDbContext());
         }
 
         public CheckListServer Server { get; }
@@ -36,6 +41,21 @@ namespace LormeDor.MelvaRa.Tests
         public void Dispose()
         {
             Server.Dispose();
+        }
+
+        /// <summary>
+        /// Mono reads application settings from the entry assembly's config file, and the test's
+        /// AppDomain has no entry assembly: hand the settings the values of the test's own config,
+        /// which is the plug-in's App.config.
+        /// </summary>
+        private static void LoadApplicationSettings(Type settingsType)
+        {
+            var settings = (ApplicationSettingsBase)settingsType.GetProperty("Default").GetValue(null);
+            var section = (ClientSettingsSection)ConfigurationManager.GetSection("applicationSettings/" + settingsType.FullName);
+            foreach (SettingElement element in section.Settings)
+            {
+                settings[element.Name] = Convert.ChangeType(element.Value.ValueXml.InnerText, settings.Properties[element.Name].PropertyType);
+            }
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using LormeDor.Front.Plugins.MelvaRa;
 using LormeDor.MelvaRa.ApiClient.Common;
 using MelvaRaServer;
@@ -81,7 +82,7 @@ namespace LormeDor.MelvaRa.Tests
             _fixture.Server.Stop();
             try
             {
-                Assert.ThrowsAny<Exception>(() => _fixture.Service.SynchronizeNomenclatureWithServer());
+                Assert.Throws<HttpRequestException>(() => _fixture.Service.SynchronizeNomenclatureWithServer());
             }
             finally
             {
