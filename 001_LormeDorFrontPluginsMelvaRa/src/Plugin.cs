@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Net.Http;
 using System.Reactive.Disposables;
 using System.Threading;
 using System.Windows;
@@ -126,7 +127,7 @@ namespace LormeDor.Front.Plugins.MelvaRa
                 {
                     _checkListService = CheckListService.GetInstance(credentials, Settings.Default.ApiUrl, _db);
                 }
-                catch (AggregateException ex)
+                catch (Exception ex) when (ex is AggregateException || ex is HttpRequestException)
                 {
                     PluginContext.Operations.AddErrorMessage("Отсутствует связь с сервером.", "MelvaRa");
                     PluginContext.Log.Error("Initialization of services failed", ex);
@@ -140,7 +141,7 @@ namespace LormeDor.Front.Plugins.MelvaRa
                 {
                     _checkListService.SynchronizeNomenclatureWithServer();
                 }
-                catch (AggregateException ex)
+                catch (Exception ex) when (ex is AggregateException || ex is HttpRequestException)
                 {
                     PluginContext.Operations.AddErrorMessage("Отсутствует связь с сервером.", "MelvaRa");
                     PluginContext.Log.Error("Synchronization failed", ex);
