@@ -119,8 +119,7 @@ namespace MelvaRaServer
                 return 200;
             }
 
-            if (query["access_token"] == null || !_tokens.Contains(query["access_token"]) ||
-                query["org_id"] != Data.OrganizationId.ToString())
+            if (!_tokens.Contains(query["access_token"]) || query["org_id"] != Data.OrganizationId.ToString())
             {
                 body = "Unauthorized";
                 return 401;
