@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
+using System.Threading.Tasks;
 using LormeDor.Front.Plugins.MelvaRa;
 using LormeDor.Front.Plugins.MelvaRa.Core.Entities;
 using LormeDor.MelvaRa.ApiClient;
@@ -34,6 +37,37 @@ namespace LormeDor.MelvaRa.Tests
             {
                 Assert.Throws<HttpRequestException>(
                     () => client.CheckCredentialsAsync(ServerFixture.Login, ServerFixture.Secret).GetAwaiter().GetResult());
+            }
+        }
+
+        [Fact]
+        public void CredentialsTravelInTheRequestBodyNotInTheAddress()
+        {
+            const string url = "http://localhost:8089/";
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(url);
+                listener.Start();
+                var addresses = new List<string>();
+                var answering = Task.Run(() =>
+                {
+                    for (var i = 0; i < 2; i++)
+                    {
+                        var context = listener.GetContext();
+                        addresses.Add(context.Request.RawUrl);
+                        context.Response.StatusCode = 400;
+                        context.Response.Close();
+                    }
+                });
+
+                using (var client = new CheckListHttpClient(url))
+                {
+                    Assert.False(client.CheckCredentialsAsync(ServerFixture.Login, ServerFixture.Secret).GetAwaiter().GetResult());
+                }
+
+                Assert.Throws<AggregateException>(() => new CheckListApiClient(ServerFixture.Login, ServerFixture.Secret, url));
+                answering.Wait();
+                Assert.Equal(new[] { "/api/0/auth/access_token", "/api/0/auth/access_token" }, addresses);
             }
         }
 

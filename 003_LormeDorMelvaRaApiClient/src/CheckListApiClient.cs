@@ -128,12 +128,13 @@ namespace LormeDor.MelvaRa.ApiClient
         private async Task<AuthInfo> GetAuthInfo()
         {
             HttpResponseMessage response =
-                await _httpClient.GetAsync(
-                    String.Format(
-                        "/api/0/auth/access_token" +
-                        "?user_login={0}&user_secret={1}",
-                        Uri.EscapeDataString(_login ?? string.Empty),
-                        Uri.EscapeDataString(_password ?? string.Empty)))
+                await _httpClient.PostAsync(
+                    "/api/0/auth/access_token",
+                    new FormUrlEncodedContent(new Dictionary<string, string>
+                    {
+                        { "user_login", _login ?? string.Empty },
+                        { "user_secret", _password ?? string.Empty }
+                    }))
                                  .ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -32,10 +33,13 @@ namespace LormeDor.MelvaRa.ApiClient
                 throw new ArgumentNullException("login");
             if (password == null)
                 throw new ArgumentNullException("password");
-            // Формируется строка запроса.
-            HttpResponseMessage response = await GetAsync("/api/0/auth/access_token"
-                                                          + string.Format("?user_login={0}", Uri.EscapeDataString(login))
-                                                          + string.Format("&user_secret={0}", Uri.EscapeDataString(password)))
+            // Формируется тело запроса.
+            HttpResponseMessage response = await PostAsync("/api/0/auth/access_token",
+                                                           new FormUrlEncodedContent(new Dictionary<string, string>
+                                                           {
+                                                               { "user_login", login },
+                                                               { "user_secret", password }
+                                                           }))
                                                .ConfigureAwait(false);
             if (response.StatusCode > HttpStatusCode.Continue &&
                 response.StatusCode != HttpStatusCode.BadRequest &&

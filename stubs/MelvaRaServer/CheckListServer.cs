@@ -3,6 +3,7 @@
 // organization can't be had here either: the flag that tells of it is always false.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -103,7 +104,17 @@ namespace MelvaRaServer
 
             if (path == "/api/0/auth/access_token")
             {
-                if (!Data.Accounts.Any(a => a.Login == query["user_login"] && a.Secret == query["user_secret"]))
+                // the credentials come in the form body of a POST, not in the address
+                var form = new NameValueCollection();
+                using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+                {
+                    foreach (var pair in reader.ReadToEnd().Split('&').Select(p => p.Split('=')).Where(p => p.Length == 2))
+                    {
+                        form.Add(WebUtility.UrlDecode(pair[0]), WebUtility.UrlDecode(pair[1]));
+                    }
+                }
+
+                if (!Data.Accounts.Any(a => a.Login == form["user_login"] && a.Secret == form["user_secret"]))
                 {
                     body = "Wrong login or secret";
                     return 400;
