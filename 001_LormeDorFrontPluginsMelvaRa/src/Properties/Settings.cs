@@ -13,7 +13,7 @@ namespace LormeDor.Front.Plugins.MelvaRa.Properties
 
 		[ApplicationScopedSetting]
 		[DebuggerNonUserCode]
-		[DefaultSettingValue("http://checklist-api.example:8088")]
+		[DefaultSettingValue("https://checklist-api.example:8088")]
 		public string ApiUrl => ((string)this["ApiUrl"]);
 	}
 }

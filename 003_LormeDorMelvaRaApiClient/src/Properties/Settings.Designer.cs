@@ -14,7 +14,7 @@ namespace LormeDor.MelvaRa.ApiClient.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://checklist-server.example:8088")]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://checklist-server.example:8088")]
         public string ServerUrl {
             get {
                 return ((string)(this["ServerUrl"]));
