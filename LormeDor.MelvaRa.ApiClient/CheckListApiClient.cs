@@ -13,7 +13,7 @@ namespace LormeDor.MelvaRa.ApiClient
     {
         private readonly CheckListHttpClient _httpClient;
         private readonly string _login;
-        private readonly Guid _orzanizationId;
+        private readonly Guid _organizationId;
         private readonly string _password;
 
         private readonly Timer _tokenUpdateTimer;
@@ -26,24 +26,24 @@ namespace LormeDor.MelvaRa.ApiClient
             _password = password;
             _httpClient = new CheckListHttpClient();
 
-            var checkoutResult = GetAuthInfo().Result;
+            var authInfo = GetAuthInfo().Result;
 
-            _token = checkoutResult.AccessToken;
-            _orzanizationId = checkoutResult.OrganizationInfo.Id;
+            _token = authInfo.AccessToken;
+            _organizationId = authInfo.OrganizationInfo.Id;
 
             _tokenUpdateTimer = new Timer(UpdateTokenCallback, null, 1200000, Timeout.Infinite);
         }
 
-        public CheckListApiClient(string login, string password, string baseAdress)
+        public CheckListApiClient(string login, string password, string baseAddress)
         {
             _login = login;
             _password = password;
-            _httpClient = new CheckListHttpClient(baseAdress);
+            _httpClient = new CheckListHttpClient(baseAddress);
 
-            var checkoutResult = GetAuthInfo().Result;
+            var authInfo = GetAuthInfo().Result;
 
-            _token = checkoutResult.AccessToken;
-            _orzanizationId = checkoutResult.OrganizationInfo.Id;
+            _token = authInfo.AccessToken;
+            _organizationId = authInfo.OrganizationInfo.Id;
 
             _tokenUpdateTimer = new Timer(UpdateTokenCallback, null, 1200000, Timeout.Infinite);
         }
@@ -56,7 +56,7 @@ namespace LormeDor.MelvaRa.ApiClient
                                                                       string.Format("&revision={0}",
                                                                           revision) +
                                                                       string.Format("&org_id={0}",
-                                                                          _orzanizationId))
+                                                                          _organizationId))
                                                             .ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
 
@@ -73,7 +73,7 @@ namespace LormeDor.MelvaRa.ApiClient
                                                                       string.Format("&revision={0}",
                                                                           revision) +
                                                                       string.Format("&org_id={0}",
-                                                                          _orzanizationId))
+                                                                          _organizationId))
                                                             .ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
 
@@ -88,7 +88,7 @@ namespace LormeDor.MelvaRa.ApiClient
             var serializedTask = JsonConvert.SerializeObject(task);
 
             HttpResponseMessage response = await _httpClient.PostAsync(
-                string.Format("/api/0/check_list/change_task?access_token={0}&org_id={1}", _token, _orzanizationId),
+                string.Format("/api/0/check_list/change_task?access_token={0}&org_id={1}", _token, _organizationId),
                 new StringContent(serializedTask, Encoding.UTF8, "application/json")).ConfigureAwait(false);
 
             response.EnsureSuccessStatusCode();
@@ -103,20 +103,20 @@ namespace LormeDor.MelvaRa.ApiClient
                 throw new ArgumentNullException("pinOfEmployee");
 
             //generating
-            HttpResponseMessage generationResposne =
+            HttpResponseMessage generationResponse =
                 await _httpClient.GetAsync("/api/0/check_list/generate_tasks_for_employee" +
                                            string.Format("?access_token={0}", _token) +
                                            string.Format("&pin_code={0}", Uri.EscapeDataString(pinOfEmployee)) +
-                                           string.Format("&org_id={0}", _orzanizationId))
+                                           string.Format("&org_id={0}", _organizationId))
                                  .ConfigureAwait(false);
-            generationResposne.EnsureSuccessStatusCode();
+            generationResponse.EnsureSuccessStatusCode();
 
             //receiving
             HttpResponseMessage response =
                 await _httpClient.GetAsync("/api/0/check_list/get_employee_active_tasks" +
                                            string.Format("?access_token={0}", _token) +
                                            string.Format("&pin_code={0}", Uri.EscapeDataString(pinOfEmployee)) +
-                                           string.Format("&org_id={0}", _orzanizationId))
+                                           string.Format("&org_id={0}", _organizationId))
                                  .ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
 
@@ -146,8 +146,8 @@ namespace LormeDor.MelvaRa.ApiClient
         {
             try
             {
-                AuthInfo checkoutResult = GetAuthInfo().Result;
-                _token = checkoutResult.AccessToken;
+                AuthInfo authInfo = GetAuthInfo().Result;
+                _token = authInfo.AccessToken;
 
                 _tokenUpdateTimer.Change(1200000, Timeout.Infinite);
             }
