@@ -86,7 +86,7 @@ namespace LormeDor.Front.Plugins.MelvaRa.Core
             if (diffCheckListNomenclature.Revision > _revision)
             {
                 ApplyDiff(diffCommonNomenclature, diffCheckListNomenclature);
-                SaveNomeclatureToDb();
+                SaveNomenclatureToDb();
             }
         }
         private bool DiffIsEmpty(CommonNomenclature diffCommonNomenclature, CheckListNomenclature diffCheckListNomenclature)
@@ -103,7 +103,7 @@ namespace LormeDor.Front.Plugins.MelvaRa.Core
             // The stored revision is a long and is narrowed to int here.
             _revision = (int)(dbRevEntity?.Revision ?? 0);
         }
-        private void SaveNomeclatureToDb()
+        private void SaveNomenclatureToDb()
         {
             // Every table is cleared and committed before the merged copy is inserted, so a
             // failure between the two SaveChanges calls leaves the store empty.
