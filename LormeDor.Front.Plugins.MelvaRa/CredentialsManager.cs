@@ -18,7 +18,7 @@ namespace LormeDor.Front.Plugins.MelvaRa
     {
         private readonly LocalDbContext _db;
         private readonly CheckListHttpClient _httpClient;
-        private CredentialEntity _cashedCredentials;
+        private CredentialEntity _cachedCredentials;
 
         public CredentialsManager(LocalDbContext db)
         {
@@ -31,7 +31,7 @@ namespace LormeDor.Front.Plugins.MelvaRa
         /// </summary>
         public CredentialEntity GetCredentials()
         {
-            if (_cashedCredentials != null) return _cashedCredentials;
+            if (_cachedCredentials != null) return _cachedCredentials;
 
             PluginContext.Log.Info("Retrieving credentials from db...");
 
@@ -52,9 +52,9 @@ namespace LormeDor.Front.Plugins.MelvaRa
                 credentials = GetCredentials();
             }
 
-            _cashedCredentials = credentials;
+            _cachedCredentials = credentials;
 
-            return _cashedCredentials;
+            return _cachedCredentials;
         }
 
         private void DeleteAuthCredentials()
