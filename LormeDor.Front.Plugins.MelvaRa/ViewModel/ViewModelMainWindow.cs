@@ -157,8 +157,8 @@ namespace LormeDor.Front.Plugins.MelvaRa.ViewModel
 		{
 			// Done and open always add up to the total; overdue counts by EndTime alone, so a
 			// completed task past its end still counts as overdue.
-			var tasksCompeted = _allCheckLists.Sum(s => s.Tasks.Count(c => c.Completed));
-			DoneTasks = $"Выполненных: {tasksCompeted}";
+			var tasksCompleted = _allCheckLists.Sum(s => s.Tasks.Count(c => c.Completed));
+			DoneTasks = $"Выполненных: {tasksCompleted}";
 			var tasksLate = _allCheckLists.Sum(s => s.Tasks.Count(t => t.EndTime.HasValue && t.EndTime.Value < DateTime.Now));
 			OldTasks = $"Просроченных: {tasksLate}";
 			var tasksOpen = _allCheckLists.Sum(s => s.Tasks.Count(c => !c.Completed));
@@ -268,10 +268,10 @@ namespace LormeDor.Front.Plugins.MelvaRa.ViewModel
 			// Counters refresh before the server call, so they show the local change even if the
 			// update fails.
 			UpdateSummary();
-			var point = ModelsAdapter.ConvertToServerTask(task);
+			var serverTask = ModelsAdapter.ConvertToServerTask(task);
 			try
 			{
-				await _client.UpdateTask(point);
+				await _client.UpdateTask(serverTask);
 			}
 			catch (HttpRequestException exception)
 			{
